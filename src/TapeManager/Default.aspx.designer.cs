@@ -1,0 +1,7 @@
+namespace TapeManager
+{
+    public partial class Default
+    {
+        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+    }
+}
