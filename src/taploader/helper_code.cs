@@ -245,7 +245,7 @@ public class configuration {
 	public string ignore_jpg;
 	public string enable_imagemagick;
 	public string ignore_incomplete;
-	public string slc_ocdmode;
+	public string valvivel_ocdmode;
 
 }
 

@@ -1,0 +1,43 @@
+SET SESSION sql_mode = CONCAT(@@sql_mode, ',NO_AUTO_VALUE_ON_ZERO');
+CREATE TABLE game_table (
+  game_id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  game_title VARCHAR(512) NOT NULL DEFAULT '',
+  game_year VARCHAR(4) NOT NULL DEFAULT '',
+  game_publisher INT NOT NULL DEFAULT 0,
+  game_loader INT NOT NULL DEFAULT 0,
+  game_frontcover VARCHAR(512) NOT NULL DEFAULT '',
+  game_docs VARCHAR(512) NOT NULL DEFAULT '',
+  game_fullscan VARCHAR(512) NOT NULL DEFAULT '',
+  game_fullscan_back VARCHAR(512) NOT NULL DEFAULT '',
+  game_extras VARCHAR(512) NOT NULL DEFAULT '',
+  rc_id INT NOT NULL DEFAULT 0,
+  is_complete INT NOT NULL DEFAULT 0,
+  skip_cc INT NOT NULL DEFAULT 0,
+  internal_comment VARCHAR(1024) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE publishers (
+  publisher_id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  publisher VARCHAR(512) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE loaders (
+  loader_id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  loader_name VARCHAR(512) NOT NULL DEFAULT '',
+  loader_comment VARCHAR(1024) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+CREATE TABLE taps (
+  tap_id INT NOT NULL AUTO_INCREMENT PRIMARY KEY,
+  game_id INT NOT NULL DEFAULT 0,
+  filename VARCHAR(512) NOT NULL DEFAULT '',
+  custom_postfix VARCHAR(512) NOT NULL DEFAULT '',
+  idx_filename VARCHAR(512) NOT NULL DEFAULT '',
+  tape_number INT NOT NULL DEFAULT 0,
+  side_number INT NOT NULL DEFAULT 0,
+  always_include INT NOT NULL DEFAULT 0,
+  sha256 VARCHAR(64) NOT NULL DEFAULT '',
+  filesize INT NOT NULL DEFAULT 0,
+  tapex_crc VARCHAR(16) NOT NULL DEFAULT '',
+  tapclean_crc VARCHAR(16) NOT NULL DEFAULT '',
+  cassette_scan VARCHAR(512) NOT NULL DEFAULT ''
+) DEFAULT CHARSET=utf8mb4;
+INSERT INTO publishers VALUES (0, '');
+INSERT INTO loaders VALUES (0, '', '');
