@@ -53,6 +53,15 @@ namespace TapeManager.Tests
         public List<string> Inputs(string suffix) =>
             Regex.Matches(Html, "<input[^>]*name=\"([^\"]*" + Regex.Escape(suffix) + ")\"").Select(m => m.Groups[1].Value).ToList();
 
+        // name of the checkbox (CheckBoxList item) whose label has the given text
+        public string CheckBoxFor(string label)
+        {
+            var id = Regex.Match(Html, "<label for=\"([^\"]*)\">" + Regex.Escape(label) + "</label>").Groups[1].Value;
+            return Regex.Match(Html, "<input id=\"" + id + "\"[^>]*name=\"([^\"]*)\"").Groups[1].Value;
+        }
+
+        public bool IsChecked(string name) => Regex.IsMatch(Html, "<input[^>]*name=\"" + Regex.Escape(name) + "\"[^>]*checked=\"checked\"");
+
         string Value(string name)
         {
             var m = Regex.Match(Html, "<input[^>]*name=\"" + Regex.Escape(name) + "\"[^>]*>");

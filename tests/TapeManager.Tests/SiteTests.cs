@@ -31,8 +31,8 @@ namespace TapeManager.Tests
             Db.Exec("insert into users (username,strpassword,UserGuid,qx) values ('query1','p1','Q1','查询员')");
             var b = Browser.SignedIn("query1", "p1");
             Assert.Null(b.Get("QueryTapeInfo.aspx").Location);
-            Assert.EndsWith("UserRoleError.htm", b.Get("Tape_transferStat.aspx").Location);
-            Assert.EndsWith("../UserRoleError.htm", b.Get("admin/ChannelManage.aspx").Location);
+            Assert.Equal("/UserRoleError.htm", b.Get("Tape_transferStat.aspx").Location);
+            Assert.Equal("/UserRoleError.htm", b.Get("admin/ChannelManage.aspx").Location);
 
             b.Get("menu.aspx");
             Assert.Contains("href='QueryTapeInfo.aspx'", b.Html);
