@@ -32,7 +32,7 @@ namespace TapeManager.Tests
         public Browser Post(Dictionary<string, string> fields, string button = null, string target = null, string argument = "")
         {
             var form = Fields(Html);
-            foreach (var f in fields) form[f.Key] = f.Value;
+            foreach (var f in fields) { if (f.Value == null) form.Remove(f.Key); else form[f.Key] = f.Value; }
             if (button != null) form[button] = Value(button);
             if (target != null) { form["__EVENTTARGET"] = target; form["__EVENTARGUMENT"] = argument; }
             var action = WebUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
@@ -52,6 +52,10 @@ namespace TapeManager.Tests
         // names of the page's inputs whose name ends with the given suffix, in page order
         public List<string> Inputs(string suffix) =>
             Regex.Matches(Html, "<input[^>]*name=\"([^\"]*" + Regex.Escape(suffix) + ")\"").Select(m => m.Groups[1].Value).ToList();
+
+        // name of the input ending with suffix in the table row that shows the given text
+        public string RowInput(string rowText, string suffix) =>
+            Regex.Split(Html, "<tr").Where(r => r.Contains(rowText)).Select(r => Regex.Match(r, "name=\"([^\"]*" + Regex.Escape(suffix) + ")\"").Groups[1].Value).First();
 
         // name of the checkbox (CheckBoxList item) whose label has the given text
         public string CheckBoxFor(string label)

@@ -386,6 +386,7 @@ namespace TapeManager.admin
             SqlConnection SqlConn = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());
             SqlConn.Open();
             SqlCommand Cmd = SqlConn.CreateCommand();
+            string TapeGuid = ((DataBoundLiteralControl)GridView1.Rows[e.RowIndex].Cells[5].Controls[0]).Text.Trim();
             Cmd.CommandText = "update Tape set strTapeState='已删除',strLogicID='" + SqlText(Check.newid(ID, ClipN, TapeP)) + "' where ID=" + ID;
             if (Cmd.ExecuteNonQuery() == 1)
             {
@@ -393,7 +394,6 @@ namespace TapeManager.admin
             }
             else
                 Response.Write("系统操作数据库出错！！");
-            string TapeGuid = ((DataBoundLiteralControl)GridView1.Rows[e.RowIndex].Cells[5].Controls[0]).Text.Trim();
             Cmd.CommandText = "insert into TapeOpLog(TapeGuid,Opuser,OpTime,OpName) values ('" + SqlText(TapeGuid)
                 + "','" + SqlText(Session["username"].ToString()) + "','" + System.DateTime.Now + "','删除')";
             Cmd.ExecuteNonQuery();
