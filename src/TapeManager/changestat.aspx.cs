@@ -70,7 +70,7 @@ namespace TapeManager
             }
             else
             {
-                Response.Redirect("Login.aspx?linkname=磁带调播");
+                Response.Redirect("login.aspx?linkname=磁带调播");
             }
         }
 

@@ -21,6 +21,7 @@ namespace TapeManager.Tests
             var b = new Browser();
             Assert.StartsWith("/login.aspx?linkname=调拨状态查询", b.Get("Tape_transferStat.aspx").Location);
             Assert.StartsWith("/login.aspx?linkname=频道管理", b.Get("admin/ChannelManage.aspx").Location);
+            Assert.StartsWith("/login.aspx?linkname=磁带调播", b.Get("changestat.aspx").Location);
         }
 
         [Fact]

@@ -44,6 +44,10 @@ namespace TapeManager.Tests
             Assert.Equal("入库节目二改", Db.Scalar("select strClipName from Tape where strTapeGuid='I101'"));
             Assert.Equal(2, Db.Count("Tape_transfer where strTapeGuid in ('I100','I101') and Opuser='admin' and ConfirmUser='recv1'"));
             Assert.Equal(1, Db.Count("BatchInfo where Clipnames='入库节目一,入库节目二改' and Sender='admin' and Channel='新闻频道'"));
+
+            b.Post(new(), "Export");
+            Assert.Contains("mso-number-format", b.Html);
+            Assert.Contains("入库节目二改", b.Html);
         }
 
         [Fact]
