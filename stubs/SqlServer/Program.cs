@@ -24,6 +24,7 @@ while (true)
 class TdsSession
 {
     static readonly object CreateLock = new object();
+    static readonly HashSet<string> Ready = new HashSet<string>();
     static Dictionary<string, string> names;
     readonly TcpClient client;
     readonly NetworkStream net;
@@ -146,23 +147,26 @@ class TdsSession
         var cs = new NpgsqlConnectionStringBuilder(pgBase) { Database = pgName, Options = "-c DateStyle=ISO,MDY" }.ConnectionString;
         lock (CreateLock)
         {
-            using (var admin = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(pgBase) { Database = "postgres" }.ConnectionString))
-            {
-                admin.Open();
-                using var check = new NpgsqlCommand("select 1 from pg_database where datname = @n", admin);
-                check.Parameters.AddWithValue("n", pgName);
-                if (check.ExecuteScalar() == null)
+            // the first connection to a database since start makes sure it exists
+            if (!Ready.Contains(pgName))
+                using (var admin = new NpgsqlConnection(new NpgsqlConnectionStringBuilder(pgBase) { Database = "postgres" }.ConnectionString))
                 {
-                    using (var create = new NpgsqlCommand("CREATE DATABASE \"" + pgName + "\" ENCODING 'UTF8'", admin)) create.ExecuteNonQuery();
-                    if (schemaFile != null)
+                    admin.Open();
+                    using var check = new NpgsqlCommand("select 1 from pg_database where datname = @n", admin);
+                    check.Parameters.AddWithValue("n", pgName);
+                    if (check.ExecuteScalar() == null)
                     {
-                        using var fresh = new NpgsqlConnection(cs);
-                        fresh.Open();
-                        foreach (var stmt in Translate(File.ReadAllText(schemaFile), null))
-                            using (var cmd = new NpgsqlCommand(stmt, fresh)) cmd.ExecuteNonQuery();
+                        using (var create = new NpgsqlCommand("CREATE DATABASE \"" + pgName + "\" ENCODING 'UTF8'", admin)) create.ExecuteNonQuery();
+                        if (schemaFile != null)
+                        {
+                            using var fresh = new NpgsqlConnection(cs);
+                            fresh.Open();
+                            foreach (var stmt in Translate(File.ReadAllText(schemaFile), null))
+                                using (var cmd = new NpgsqlCommand(stmt, fresh)) cmd.ExecuteNonQuery();
+                        }
                     }
                 }
-            }
+            Ready.Add(pgName);
         }
         var conn = new NpgsqlConnection(cs);
         conn.Open();
