@@ -272,7 +272,7 @@ namespace TapeManager.admin
                     CheckBox chk = GridView2.Rows[i].FindControl("CheckBox1") as CheckBox;
                     if (chk.Checked)
                     {
-                        dt.Rows.RemoveAt(i - j); 
+                        dt.Rows.RemoveAt(i + GridView2.PageIndex * GridView2.PageSize - j); 
                         j++;
                      }
                 }
@@ -288,7 +288,7 @@ namespace TapeManager.admin
             DataTable dt = (DataTable)ViewState["tb"];
             if (dt != null && dt.Rows.Count != 0)
             {
-                dt.Rows[e.RowIndex].Delete();
+                dt.Rows[e.RowIndex + GridView2.PageIndex * GridView2.PageSize].Delete();
                 dt.AcceptChanges();
                 ViewState["tb"] = dt;
                 dt.Dispose();
@@ -340,7 +340,7 @@ namespace TapeManager.admin
             }
             catch (FormatException ex)
             {
-                ScriptManager.RegisterClientScriptBlock(this.UpdatePanel1, typeof(UpdatePanel), "123", "alert('日期格式输入有误，请检查！" + ex.ToString() + "');", true);
+                ScriptManager.RegisterClientScriptBlock(this.UpdatePanel1, typeof(UpdatePanel), "123", "alert('日期格式输入有误，请检查！" + ex.Message + "');", true);
                 txttPlayDate.Focus();
                 return;
             }
@@ -364,7 +364,7 @@ namespace TapeManager.admin
                 int i = 0;
                 for (i = 0; i < gridtable.Rows.Count; i++)
                 {
-                    if (txtID.Text.Trim() == Convert.ToString(i + 1)) m = i;
+                    if (txtID.Text.Trim() == Convert.ToString(i + 1 - GridView2.PageIndex * GridView2.PageSize)) m = i;
                     if ((gridtable.Rows[i]["磁带条码"].ToString() == TapeGuid || gridtable.Rows[i]["节目名称"].ToString() == ClipName) && !(alt && m == i)) break;
                 }
                 if (i == gridtable.Rows.Count)

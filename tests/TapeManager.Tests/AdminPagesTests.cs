@@ -57,6 +57,7 @@ namespace TapeManager.Tests
         {
             var b = Browser.SignedIn().Get("admin/TapeIn.aspx");
             Assert.Null(b.Location);
+            Assert.Contains("_updateControls(['tUpdatePanel1'], [], ['Btn_Submit']", b.Html);
             b.Post(new(), "Btn_Verify");
             Assert.Contains("请先录入磁带信息！", b.Html);
             b.Post(new() { ["txtUserGuid"] = "nobody", ["txtSenderGuid"] = "000001" }, "Btn_Submit");

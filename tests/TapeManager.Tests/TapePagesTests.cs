@@ -36,6 +36,8 @@ namespace TapeManager.Tests
 
             b.Post(TapeFields("I102", "过期节目", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd")), "Button1");
             Assert.Contains("播出日期不能早于当前日期！！", b.Html);
+            b.Post(TapeFields("I103", "日期有误", "2026-13-45"), "Button1");
+            Assert.Matches("alert\\('日期格式输入有误，请检查！[^'\\n]*'\\);", b.Html);
             Assert.Contains("已有2条磁带记录待确认", b.Html);
 
             b.Post(new() { ["txtSenderGuid"] = "000001", ["txtRecvGuid"] = "R1" }, "BtnConfirmIn");
@@ -48,6 +50,27 @@ namespace TapeManager.Tests
             b.Post(new(), "Export");
             Assert.Contains("mso-number-format", b.Html);
             Assert.Contains("入库节目二改", b.Html);
+        }
+
+        [Fact]
+        public void TapeInputChangesAndDeletesPendingRowsOnPageTwo()
+        {
+            var b = Browser.SignedIn().Get("TapeInput.aspx");
+            for (int i = 0; i < 22; i++) b.Post(TapeFields("P" + (200 + i), "分页节目" + i, Future), "Button1");
+            Assert.Contains("已有22条磁带记录待确认，2页", b.Html);
+            b.Post(new(), target: "GridView2", argument: "Page$2");
+            var change = TapeFields("P221", "分页节目改", Future);
+            change["txtID"] = "2";
+            b.Post(change, "Button2");
+            Assert.Contains(">分页节目改<", b.Html);
+            b.Post(new() { [b.RowInput(">分页节目改<", "CheckBox1")] = "on" }, "delcheck");
+            Assert.Contains("已有21条磁带记录待确认", b.Html);
+            Assert.DoesNotContain("分页节目改", b.Html);
+            b.Post(new(), target: "GridView2", argument: "Delete$0");
+            Assert.Contains("已有20条磁带记录待确认", b.Html);
+            b.Post(new(), target: "GridView2", argument: "Page$1");
+            for (int i = 0; i < 20; i++) Assert.Contains(">分页节目" + i + "<", b.Html);
+            Assert.DoesNotContain("P220", b.Html);
         }
 
         [Fact]

@@ -92,6 +92,7 @@
                 <asp:Button ID="Btn_Submit" runat="server" Text="提交入库" OnClick="Btn_Submit_Click" />
                 <asp:Label ID="Label2" runat="server" />
             </ContentTemplate>
+            <Triggers><asp:PostBackTrigger ControlID="Btn_Submit" /></Triggers>
         </asp:UpdatePanel>
         <asp:SqlDataSource ID="SqlDataSource1" runat="server" ConnectionString="<%$ ConnectionStrings:TapeManageConnectionString %>"
             SelectCommand="select * from Channel" OnSelecting="SqlDataSource1_Selecting" />

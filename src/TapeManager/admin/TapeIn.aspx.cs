@@ -37,6 +37,7 @@ namespace TapeManager
                 Response.Redirect("../login.aspx?linkname=从Excel导入");
         }
 
+        string serverFilePath; //上传后保存的文件
         protected bool UploadExcel()
         {
             string filePath = FileUpload1.FileName;//得到要上传的文件名。 
@@ -63,7 +64,7 @@ namespace TapeManager
                     {
                         string fileName = Server.MapPath("../CliptoDub") + "\\" + FileUpload1.FileName; //上传文件所要存储到的，服务器目录。  
                         //判断系统中是否已有相同名称文件  
-                        string serverFilePath = File.Exists(fileName) ? GetUniqueFileName(fileName) : fileName;
+                        serverFilePath = File.Exists(fileName) ? GetUniqueFileName(fileName) : fileName;
 
                         //将上传文件的内容保存到服务器上文件中。  
                         FileUpload1.PostedFile.SaveAs(serverFilePath);
@@ -81,8 +82,8 @@ namespace TapeManager
         {
             if (UploadExcel() == true)
             {
-                string InExcel = Server.MapPath("../CliptoDub") + "\\" + FileUpload1.FileName;
-                OleDbConnection con = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + InExcel + ";Extended Properties=\"Excel 8.0;HDR=NO;IMEX=0\"");
+                string InExcel = serverFilePath;
+                OleDbConnection con = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=" + InExcel + ";Extended Properties=\"Excel 8.0;HDR=YES;IMEX=0\"");
                 OleDbCommand cmd = con.CreateCommand();
                 cmd.CommandText = @"SELECT * FROM [Sheet1$] where " + @"素材名称 <>''";//表名
                 OleDbDataAdapter da = new OleDbDataAdapter();
