@@ -1079,6 +1079,7 @@ namespace tapemanager
             {
                 label_regmessage.Content = "";
             }
+            query.sql_reader.Close();
 
             // Game table registry
             query.sql_command.Dispose();
