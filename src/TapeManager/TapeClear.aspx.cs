@@ -49,7 +49,7 @@ namespace TapeManager
                                 DropDownList1.Items.Add(new ListItem(channames[i], channames[i]));
                             }
                         }
-                        DropDownList1.Items.Insert(0, new ListItem(" 全部频道", "全部频道"));
+                        if (r.Match(str).Success) DropDownList1.Items.Insert(0, new ListItem(" 全部频道", "全部频道"));
 
                         //在删除按钮前添加确认对话框
                         ClearCheck.Attributes.Add("onclick", "return confirm('您确定要完全删除选中记录吗？');");
@@ -139,7 +139,7 @@ namespace TapeManager
                 try
                 {
                     LinkButton link = e.Row.Cells[12].Controls[0] as LinkButton;//操作
-                    string txt =((Label)e.Row.Cells[2].FindControl("LblClipName")).Text;//内容
+                    string txt = HttpUtility.JavaScriptStringEncode(((Label)e.Row.Cells[2].FindControl("LblClipName")).Text);//内容
                     if (ViewState["sel"].ToString() == "<>")
                         txt = "要删除【" + txt + "】至回收站吗？');";
                     else
@@ -343,7 +343,10 @@ namespace TapeManager
                     if (sr == null)
                         msgstr = "确认人员认证失败，请确认用户条码或者用户名密码正确！";
                     else
+                    {
+                        sr.Close();
                         return true;
+                    }
                 }
             }
             ScriptManager.RegisterClientScriptBlock(UpdatePanel1, typeof(UpdatePanel), "323", "alert('" + msgstr + "');", true);

@@ -427,11 +427,11 @@ namespace TapeManager.admin
             string alltapeguids = "";
 
             if (dr == null) strState = "送带人员认证失败，请确认用户条码或者用户名密码正确！";
-            else sendUser = dr["username"].ToString();
+            else { sendUser = dr["username"].ToString(); dr.Close(); }
 
             dr = TapeManager.csfiles.CheckUser.CheckUserLogin(txtRecvGuid.Text, Username2.Text, Password2.Text);
             if (dr == null) strState = "收带人员认证失败，请确认用户条码或者用户名密码正确！";
-            else recver = dr["username"].ToString();
+            else { recver = dr["username"].ToString(); dr.Close(); }
 
             DataTable dt = (DataTable)ViewState["tb"];
             ArrayList alt = new ArrayList();

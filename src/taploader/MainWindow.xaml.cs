@@ -750,6 +750,7 @@ namespace tapemanager
                         tapedit_checkalways.IsChecked = false;
                     }                   
                 }
+                image_box.disconnect();
             }
         }
 

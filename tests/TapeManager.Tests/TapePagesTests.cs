@@ -102,23 +102,30 @@ namespace TapeManager.Tests
         public void TapeAdminFindsEditsAndDeletesToTheRecycleBin()
         {
             Db.Tape("A700", "管理节目A", "影视频道");
-            Db.Tape("A701", "管理节目B", "影视频道");
+            Db.Tape("A701", "管理节目B''", "影视频道");
             Db.Tape("A702", "管理节目C", "综合频道");
+            Db.Tape("A703", "", "影视频道");
+            Db.Tape("A704", "", "影视频道");
             var b = Browser.SignedIn().Get("admin/TapeAdmin.aspx");
             b.Post(new() { ["DropDownList1"] = "影视频道", ["Txtkeyword"] = "管理节目" }, "Btn_Query");
             Assert.Contains("管理节目A", b.Html);
             Assert.Contains("管理节目B", b.Html);
             Assert.DoesNotContain("管理节目C", b.Html);
 
-            var id = Db.Scalar("select ID from Tape where strTapeGuid='A700'").ToString();
-            b.Post(new()
+            Assert.Matches(@"return confirm\('您确定要删除【管理节目B(\\'|\\u0027)】吗？'\);", System.Net.WebUtility.HtmlDecode(b.Html));
+
+            Dictionary<string, string> Edit(string guid, string tapeId, string clip) => new()
             {
-                ["txtID"] = id, ["txtTapeGuid"] = "A700", ["txtTapeID"] = "新号A", ["txtstrClipName"] = "管理节目A改", ["txtstrLogicID"] = "LA700",
-                ["txttPlayDate"] = Future, ["txttReserveDate"] = Future, ["DrpChnName"] = "综合频道", ["DrpTapeLocation"] = "资料库",
-                ["tapestate"] = "待处理", ["TapeInTime"] = DateTime.Today.ToString("yyyy-MM-dd"), ["hf1"] = "1",
-            }, "Button1");
+                ["txtID"] = Db.Scalar("select ID from Tape where strTapeGuid='" + guid + "'").ToString(), ["txtTapeGuid"] = guid, ["txtTapeID"] = tapeId,
+                ["txtstrClipName"] = clip, ["txtstrLogicID"] = "L" + guid, ["txttPlayDate"] = Future, ["txttReserveDate"] = Future, ["DrpChnName"] = "综合频道",
+                ["DrpTapeLocation"] = "资料库", ["tapestate"] = "待处理", ["TapeInTime"] = DateTime.Today.ToString("yyyy-MM-dd"), ["hf1"] = "1",
+            };
+            b.Post(Edit("A700", "新号A", "管理节目A改"), "Button1");
             Assert.Equal(1, Db.Count("Tape where strTapeGuid='A700' and strClipName='管理节目A改' and strTapeID='新号A' and strChnName='综合频道' and strTapeLocation='资料库'"));
             Assert.Equal(1, Db.Count("TapeOpLog where TapeGuid='A700' and OpName='修改'"));
+            b.Post(Edit("A703", "新号D", ""), "Button1");
+            Assert.DoesNotContain("与其它素材重复", b.Html);
+            Assert.Equal(1, Db.Count("Tape where strTapeGuid='A703' and strTapeID='新号D'"));
 
             int row = b.Inputs("CheckBox1").IndexOf(b.RowInput("管理节目B", "CheckBox1"));
             b.Post(new(), target: "GridView1", argument: "Delete$" + row);
@@ -153,6 +160,21 @@ namespace TapeManager.Tests
             Assert.Equal(0, Db.Count("Tape where strTapeGuid='K800'"));
             Assert.Equal(0, Db.Count("TapeOpLog where TapeGuid='K800'"));
             Assert.Equal(1, Db.Count("Tape where strTapeGuid='K801'"));
+        }
+
+        [Fact]
+        public void TapeClearListsOnlyTheRolesChannelsAndQuotesClipNamesInItsPrompt()
+        {
+            Db.Exec("delete from UserRole where RoleName='清理员'; delete from users where username='clear1'");
+            Db.Exec("insert into UserRole (RoleName,ManageChnName,ManageTapeLocation,LinkNames,MenuNodes) values ('清理员','新闻频道','导播科','过期节目清理','磁带业务')");
+            Db.Exec("insert into users (username,strpassword,UserGuid,qx) values ('clear1','c1','C1','清理员')");
+            Db.Tape("K810", "清理节目K''新", "新闻频道");
+            Db.Tape("K811", "清理节目K影", "影视频道");
+            var b = Browser.SignedIn("clear1", "c1").Get("TapeClear.aspx");
+            Assert.DoesNotContain("全部频道", b.Html);
+            b.Post(new() { ["Txtkeyword"] = "清理节目K" }, "Btn_Query");
+            Assert.DoesNotContain("清理节目K影", b.Html);
+            Assert.Matches(@"return confirm\('您确定要删除【清理节目K(\\'|\\u0027)新】至回收站吗？'\);", System.Net.WebUtility.HtmlDecode(b.Html));
         }
     }
 }

@@ -194,7 +194,7 @@ namespace TapeManager.admin
                 {
                     LinkButton lbs = (LinkButton)e.Row.Cells[15].Controls[0] as LinkButton;
                     Label LblClipName = (Label)e.Row.Cells[3].FindControl("LblClipName") as Label;
-                    lbs.Attributes.Add("onclick", "return confirm('您确定要删除【" + LblClipName.Text + "】吗？');");
+                    lbs.Attributes.Add("onclick", "return confirm('您确定要删除【" + HttpUtility.JavaScriptStringEncode(LblClipName.Text) + "】吗？');");
                 }
                 catch { }
                 //绑定
@@ -276,6 +276,7 @@ namespace TapeManager.admin
                             username = dd["username"].ToString();
                         else
                             msg = "编辑特殊字段需要管理员权限！！";
+                        dd.Close();
                     }
                 }
                 if (!(string.IsNullOrEmpty(txtSenderGuid.Text.Trim()) && string.IsNullOrEmpty(txtUserName.Text.Trim())))

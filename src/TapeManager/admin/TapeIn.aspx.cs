@@ -204,7 +204,7 @@ namespace TapeManager
                 {
                     LinkButton btnDel = e.Row.Cells[11].Controls[0] as LinkButton;
                     string ClipName = ((e.Row.Cells[4].Controls[0]) as DataBoundLiteralControl).Text.Trim();
-                    btnDel.Attributes.Add("onclick", "return confirm('您确定要删除【" + ClipName + "】吗？');");
+                    btnDel.Attributes.Add("onclick", "return confirm('您确定要删除【" + HttpUtility.JavaScriptStringEncode(ClipName) + "】吗？');");
                 }
                 catch { }
 
@@ -242,7 +242,7 @@ namespace TapeManager
             for (int i = 0; i < mydt.Rows.Count; i++)
             {
                 DataRow mydr = mydt.Rows[i];
-                if (LogicID == mydt.Rows[i]["节目代码"].ToString())
+                if (i == e.RowIndex)
                 {
                     mydr.BeginEdit();
                     mydr["素材名称"] = ((TextBox)row.FindControl("txtStrClipName")).Text;
@@ -302,7 +302,7 @@ namespace TapeManager
 
         protected ArrayList DataVerify(string sendusername)//校验并且入库：判断日期是否有效，确定发生错误行与错误信息，更改必填错误信息，对于素材名称重复的项判断是否回炉，赋值错误代码（包数据类型的错误与是否回炉的错误）
         {
-            string[] RErrInfo = { "有必填字段为空", "播出日期早于当前日期", "保留日期早于播出日期", "磁带条码或节目名称已存在" };//RErrInfo="Required Error Information"
+            string[] RErrInfo = { "有必填字段为空", "播出日期早于当前日期", "保留日期早于播出日期", "磁带条码或节目名称已存在", "日期格式有误" };//RErrInfo="Required Error Information"
             string[][] TBMap = new string[2][];
             int Num_Map = 0;
             TBMap[Num_Map] = new string[] { "磁带号","节目代码","计划播出时间","时长",
@@ -313,10 +313,11 @@ namespace TapeManager
             string[][] MapIndex = TBMap; //填写列对应
 
             #region 校验并且保存数据
-            string[] mytbrow = new string[13];//必填字段是9个，验证后的错误代号需要有位置存放
+            string[] mytbrow = new string[14];//必填字段是9个，验证后的错误代号需要有位置存放
             ArrayList myrebackrowindex = new ArrayList();
             DataTable mydt = (DataTable)this.ViewState["tb"];
             int inserted = 0;//已经插入的行数
+            int passed = 0;//通过校验的行数
             int i;
             for (i = 0; i < mydt.Rows.Count; i++)
             {
@@ -352,13 +353,17 @@ namespace TapeManager
                     }
                 }
                 catch
-                { }
+                {
+                    mytbrow[13] += errindex;
+                    errored = true;
+                }
                 //判断磁带条码或素材名称是否已存在
                 bool cpanm = Check.CheckClip(mytbrow[7], mytbrow[8],"");
                 if (!cpanm)
                 {
                     mytbrow[12] += errindex;
                 }
+                if (!errored && (cpanm || !Rb1.Checked)) passed++;
                 if (string.IsNullOrEmpty(sendusername) || errored || (!cpanm && Rb1.Checked))
                 {
                     continue;//只要必填字段有为空或日期无效或已存在且为常规，则不入库，继续验证并记录错误信息
@@ -399,9 +404,9 @@ namespace TapeManager
 
             #region 获得数据校验信息
             Label2.Text = "数据校验信息：";
-            if (myrebackrowindex.Count < mydt.Rows.Count)
+            if (passed < mydt.Rows.Count)
             {
-                for (i = 9; i < 13; i++)
+                for (i = 9; i < 14; i++)
                 {
                     if (!string.IsNullOrEmpty(mytbrow[i]))
                     {
@@ -428,6 +433,7 @@ namespace TapeManager
             }
             else
             {
+                dr.Close();
                 dr = CheckUser.CheckUserLogin(txtSenderGuid.Text, txtSenderName.Text, txtPassword.Text);
                 if (dr == null)
                 {
@@ -436,6 +442,7 @@ namespace TapeManager
                 else
                 {
                     string sendusername = dr["username"].ToString();
+                    dr.Close();
                     if (this.ViewState["tb"] == null || ((DataTable)this.ViewState["tb"]).Rows.Count == 0)
                         Label1.Text = "请先录入磁带信息！";
                     else

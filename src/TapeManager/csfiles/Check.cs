@@ -21,7 +21,7 @@ namespace TapeManager.csfiles
             SqlCommand myCommand;
             SqlDataReader dr;
 
-            _cmdText = "select * from Tape where strClipName=@ClipName or strTapeGuid=@TapeGuid and strClipName<>'' and strTapeGuid<>''";
+            _cmdText = "select * from Tape where (strClipName=@ClipName and strClipName<>'') or (strTapeGuid=@TapeGuid and strTapeGuid<>'')";
             myCommand = myConnection.CreateCommand();
             myCommand.CommandText = _cmdText;
             myCommand.Parameters.AddWithValue("@ClipName", (object)strClipName ?? DBNull.Value);

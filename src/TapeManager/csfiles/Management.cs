@@ -37,6 +37,7 @@ namespace TapeManager.csfiles
             }
             else
             {
+                cn.Close(); cn.Dispose();
                 return "Default.aspx";
             }
         }
@@ -83,7 +84,7 @@ namespace TapeManager.csfiles
                 cmd.Parameters.AddWithValue("@UserGuid", userGuid);
             }
             
-            SqlDataReader rd = cmd.ExecuteReader();
+            SqlDataReader rd = cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
             if (rd.Read())
             {
                 return rd;
@@ -115,12 +116,13 @@ namespace TapeManager.csfiles
             SqlCommand cmd = cn.CreateCommand();
             cmd.CommandText = sql;
             cmd.Parameters.AddWithValue("@RoleName", qx ?? string.Empty);
-            SqlDataReader rd = cmd.ExecuteReader();
+            SqlDataReader rd = cmd.ExecuteReader(System.Data.CommandBehavior.CloseConnection);
             cmd.Dispose();
             if (rd.Read())
             {
                 return rd;
             }
+            rd.Close();
             return null;
         }
 
@@ -150,9 +152,11 @@ namespace TapeManager.csfiles
             {
                 if (txtId != rd["ID"].ToString())
                 {
+                    rd.Close();rd.Dispose();cmd.Dispose();cn.Close();cn.Dispose();
                     return "用户条码重复！";
                 }
             }
+            rd.Close();rd.Dispose();cmd.Dispose();cn.Close();cn.Dispose();
             return "成功";
         }
     }
