@@ -237,7 +237,6 @@ namespace TapeManager
         {
             DataTable mydt = (DataTable)this.ViewState["tb"];
             GridViewRow row = this.GridView1.Rows[e.RowIndex];//获取要编辑的记录
-            string LogicID = ((TextBox)row.FindControl("txtstrLogicID")).Text; //文件代码
 
             for (int i = 0; i < mydt.Rows.Count; i++)
             {
@@ -363,8 +362,9 @@ namespace TapeManager
                 {
                     mytbrow[12] += errindex;
                 }
-                if (!errored && (cpanm || !Rb1.Checked)) passed++;
-                if (string.IsNullOrEmpty(sendusername) || errored || (!cpanm && Rb1.Checked))
+                bool rowfailed = errored || (!cpanm && Rb1.Checked);
+                if (!rowfailed) passed++;
+                if (string.IsNullOrEmpty(sendusername) || rowfailed)
                 {
                     continue;//只要必填字段有为空或日期无效或已存在且为常规，则不入库，继续验证并记录错误信息
                 }
