@@ -24,10 +24,10 @@ namespace TapeManager
             if (Session["username"] != null)
             {
                 string name = Session["username"].ToString();
-                string linkname = Session["qx"].ToString();
-                if (CheckUser.CheckUserRole(linkname, "过期节目清理"))
+                string qx = Session["qx"].ToString();
+                if (CheckUser.CheckUserRole(qx, "过期节目清理"))
                 {
-                    System.Data.SqlClient.SqlDataReader sr = CheckUser.GetUserRoleReader(linkname);
+                    System.Data.SqlClient.SqlDataReader sr = CheckUser.GetUserRoleReader(qx);
                     string str = sr["ManageChnName"].ToString();
                     sr.Close(); sr.Dispose();
                     if (!IsPostBack)
@@ -220,9 +220,9 @@ namespace TapeManager
                         {
                             string id = tb.Rows[i]["ID"].ToString();
                             string lid = tb.Rows[i]["strLogicID"].ToString().Trim();
-                            string mylID = tb.Rows[i]["strTapeState"].ToString().Trim();
+                            string tapeState = tb.Rows[i]["strTapeState"].ToString().Trim();
                             CmdExecute.Execute("update " + TABLENAME + " set strTapeState='已删除',strLogicID=@lid where ID=@id",
-                                new SqlParameter("@lid", Check.newid(id, lid, mylID)), new SqlParameter("@id", id));
+                                new SqlParameter("@lid", Check.newid(id, lid, tapeState)), new SqlParameter("@id", id));
                             c1++;
                         }
                         catch { c2++; }
@@ -326,12 +326,12 @@ namespace TapeManager
             }
         }
         //检查是否满足当前操作条件
-        protected bool checkin(bool arg1)
+        protected bool checkin(bool secondcheck)
         {
             string msgstr = "无当前记录，请先查询";
             if (ViewState["sqlquerysta"] != null) //当前带有查询状态
             {
-                if (!arg1)
+                if (!secondcheck)
                     return true;
                 //删除操作需要secondcheck
                 if (string.IsNullOrEmpty(txtRecvGuid.Text.Trim()) && string.IsNullOrEmpty(Username2.Text.Trim()))
@@ -359,9 +359,9 @@ namespace TapeManager
             {
                 string id = ((DataBoundLiteralControl)GridView1.Rows[rown].Cells[10].Controls[0]).Text.Trim();
                 string lid = (GridView1.Rows[rown].Cells[9].Controls[0] as DataBoundLiteralControl).Text.Trim();
-                string mylID = (GridView1.Rows[rown].Cells[8].Controls[0] as DataBoundLiteralControl).Text.Trim();
+                string tapeState = (GridView1.Rows[rown].Cells[8].Controls[0] as DataBoundLiteralControl).Text.Trim();
                 CmdExecute.Execute("update " + TABLENAME + " set strTapeState='已删除',strLogicID=@lid where ID=@id",
-                    new SqlParameter("@lid", Check.newid(id, lid, mylID)), new SqlParameter("@id", id));
+                    new SqlParameter("@lid", Check.newid(id, lid, tapeState)), new SqlParameter("@id", id));
             }
             catch { return false; }
             return true;
@@ -369,15 +369,15 @@ namespace TapeManager
         //彻底删除【回收操作】clear-single
         private int Clear1(int rown)
         {
-            string id, t, t1;
+            string id, playDate, tapeGuid;
             DateTime pldate, relldate;
             try
             {
                 id = ((DataBoundLiteralControl)GridView1.Rows[rown].Cells[10].Controls[0]).Text.Trim();
-                t = ((DataBoundLiteralControl)GridView1.Rows[rown].Cells[1].Controls[0]).Text;
-                pldate = Convert.ToDateTime(t.Remove(t.LastIndexOf('&')).Trim());
+                playDate = ((DataBoundLiteralControl)GridView1.Rows[rown].Cells[1].Controls[0]).Text;
+                pldate = Convert.ToDateTime(playDate.Remove(playDate.LastIndexOf('&')).Trim());
                 relldate = Convert.ToDateTime((GridView1.Rows[rown].Cells[11].Controls[0] as DataBoundLiteralControl).Text.Trim());
-                t1 = (GridView1.Rows[rown].Cells[3].Controls[0] as DataBoundLiteralControl).Text.Trim();
+                tapeGuid = (GridView1.Rows[rown].Cells[3].Controls[0] as DataBoundLiteralControl).Text.Trim();
             }
             catch { return 1; }
             if (pldate > System.DateTime.Now.AddMonths(-3)) return 3;
@@ -385,8 +385,8 @@ namespace TapeManager
             try
             {
                 CmdExecute.Execute("delete from " + TABLENAME + " where ID = @id", new SqlParameter("@id", id));
-                CmdExecute.Execute("delete from Tape_transfer where strTapeGuid = @guid", new SqlParameter("@guid", t1));
-                CmdExecute.Execute("delete from TapeOpLog where TapeGuid = @guid", new SqlParameter("@guid", t1));
+                CmdExecute.Execute("delete from Tape_transfer where strTapeGuid = @guid", new SqlParameter("@guid", tapeGuid));
+                CmdExecute.Execute("delete from TapeOpLog where TapeGuid = @guid", new SqlParameter("@guid", tapeGuid));
             }
             catch { return 4; }
             return 0;

@@ -25,11 +25,11 @@ namespace TapeManager.admin
                 if (CheckUser.CheckUserRole(UserQXM, "磁带管理"))
                 {
                     SqlDataReader dr = CheckUser.GetUserRoleReader(UserQXM);
-                    string UserDate = dr["ManageChnName"].ToString();
+                    string UserChannels = dr["ManageChnName"].ToString();
                     if (!IsPostBack)
                     {
                         Regex reg = new Regex(@"\b全部频道\b");
-                        if (reg.Match(UserDate).Success)
+                        if (reg.Match(UserChannels).Success)
                         {
                             DropDownList1.DataSource = SqlDataSource1;
                             DropDownList1.DataTextField = "strChnName";
@@ -38,7 +38,7 @@ namespace TapeManager.admin
                         }
                         else
                         {
-                            string[] ChnNameArray = System.Text.RegularExpressions.Regex.Split(UserDate, ",", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+                            string[] ChnNameArray = System.Text.RegularExpressions.Regex.Split(UserChannels, ",", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                             for (int i = 0; i < ChnNameArray.Length; i++)
                             {
                                 DropDownList1.Items.Add(new ListItem(ChnNameArray[i], ChnNameArray[i]));
@@ -192,15 +192,15 @@ namespace TapeManager.admin
                 //删除前确认
                 try
                 {
-                    LinkButton lbs = (LinkButton)e.Row.Cells[15].Controls[0] as LinkButton;
-                    Label LblClipName = (Label)e.Row.Cells[3].FindControl("LblClipName") as Label;
+                    LinkButton lbs = e.Row.Cells[15].Controls[0] as LinkButton;
+                    Label LblClipName = e.Row.Cells[3].FindControl("LblClipName") as Label;
                     lbs.Attributes.Add("onclick", "return confirm('您确定要删除【" + HttpUtility.JavaScriptStringEncode(LblClipName.Text) + "】吗？');");
                 }
                 catch { }
                 //绑定
                 if (e.Row.RowIndex == GridView1.EditIndex)
                 {
-                    DropDownList drl = (DropDownList)e.Row.FindControl("txtChnName") as DropDownList;
+                    DropDownList drl = e.Row.FindControl("txtChnName") as DropDownList;
                     drl.Text = ((Label)e.Row.FindControl("LbChnName")).Text;
 
                 }
@@ -342,18 +342,18 @@ namespace TapeManager.admin
             int s = 0, F = 0;
             for (int i = 0; i < GridView1.Rows.Count; i++)
             {
-                CheckBox chk = (CheckBox)GridView1.Rows[i].FindControl("CheckBox1") as CheckBox;
+                CheckBox chk = GridView1.Rows[i].FindControl("CheckBox1") as CheckBox;
                 if (chk.Checked)
                 {
                     string ID = "";
-                    string ClipN = "";
-                    string TapeP = "";
+                    string LogicID = "";
+                    string TapeState = "";
                     try
                     {
                         ID = GridView1.DataKeys[i]["ID"].ToString();
-                        ClipN = (((DataBoundLiteralControl)GridView1.Rows[i].Cells[3].Controls[0]) as DataBoundLiteralControl).Text.Trim();
-                        TapeP = (((DataBoundLiteralControl)GridView1.Rows[i].Cells[12].Controls[0]) as DataBoundLiteralControl).Text.Trim();
-                        CmdExecute.Execute("update Tape set strTapeState='已删除',strLogicID='" + SqlText(Check.newid(ID, ClipN, TapeP)) + "' where ID=" + ID);
+                        LogicID = ((DataBoundLiteralControl)GridView1.Rows[i].Cells[3].Controls[0]).Text.Trim();
+                        TapeState = ((DataBoundLiteralControl)GridView1.Rows[i].Cells[12].Controls[0]).Text.Trim();
+                        CmdExecute.Execute("update Tape set strTapeState='已删除',strLogicID='" + SqlText(Check.newid(ID, LogicID, TapeState)) + "' where ID=" + ID);
                         string TGuid = ((DataBoundLiteralControl)GridView1.Rows[i].Cells[5].Controls[0]).Text.Trim();
                         CmdExecute.Execute("insert into TapeOpLog(TapeGuid,Opuser,OpTime,OpName) values ('" + SqlText(TGuid)
                             + "','" + SqlText(Session["username"].ToString()) + "','" + System.DateTime.Now + "','删除')");
@@ -374,21 +374,21 @@ namespace TapeManager.admin
         protected void GridView1_RowDeleting(object sender, GridViewDeleteEventArgs e)
         {
             string ID = "";
-            string ClipN = "";
-            string TapeP = "";
+            string LogicID = "";
+            string TapeState = "";
             this.ViewState["SI"] = Check.CollectSelected(GridView1.Rows, 13, (ArrayList)this.ViewState["SI"]);
             try
             {
                 ID = GridView1.DataKeys[e.RowIndex]["ID"].ToString();
-                ClipN = (((DataBoundLiteralControl)GridView1.Rows[e.RowIndex].Cells[3].Controls[0]) as DataBoundLiteralControl).Text.Trim();
-                TapeP = (((DataBoundLiteralControl)GridView1.Rows[e.RowIndex].Cells[12].Controls[0]) as DataBoundLiteralControl).Text.Trim();
+                LogicID = ((DataBoundLiteralControl)GridView1.Rows[e.RowIndex].Cells[3].Controls[0]).Text.Trim();
+                TapeState = ((DataBoundLiteralControl)GridView1.Rows[e.RowIndex].Cells[12].Controls[0]).Text.Trim();
             }
             catch { }
             SqlConnection SqlConn = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());
             SqlConn.Open();
             SqlCommand Cmd = SqlConn.CreateCommand();
             string TapeGuid = ((DataBoundLiteralControl)GridView1.Rows[e.RowIndex].Cells[5].Controls[0]).Text.Trim();
-            Cmd.CommandText = "update Tape set strTapeState='已删除',strLogicID='" + SqlText(Check.newid(ID, ClipN, TapeP)) + "' where ID=" + ID;
+            Cmd.CommandText = "update Tape set strTapeState='已删除',strLogicID='" + SqlText(Check.newid(ID, LogicID, TapeState)) + "' where ID=" + ID;
             if (Cmd.ExecuteNonQuery() == 1)
             {
                 Bind();
