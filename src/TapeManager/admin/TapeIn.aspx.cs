@@ -223,7 +223,7 @@ namespace TapeManager
 
         protected void Btn_Reset_Click(object sender, EventArgs e)
         {
-            this.ViewState["tb"] = (DataTable)ViewState["tb_old"];
+            this.ViewState["tb"] = ViewState["tb_old"];
             Bind();
         }
 
@@ -302,20 +302,17 @@ namespace TapeManager
         protected ArrayList DataVerify(string sendusername)//校验并且入库：判断日期是否有效，确定发生错误行与错误信息，更改必填错误信息，对于素材名称重复的项判断是否回炉，赋值错误代码（包数据类型的错误与是否回炉的错误）
         {
             string[] RErrInfo = { "有必填字段为空", "播出日期早于当前日期", "保留日期早于播出日期", "磁带条码或节目名称已存在", "日期格式有误" };//RErrInfo="Required Error Information"
-            string[][] TBMap = new string[2][];
-            int Num_Map = 0;
-            TBMap[Num_Map] = new string[] { "磁带号","节目代码","计划播出时间","时长",
+            string[][] TBMap = new string[2][]; //填写列对应
+            TBMap[0] = new string[] { "磁带号","节目代码","计划播出时间","时长",
                         "频道名称","播出日期","保留日期","素材名称","磁带条码"};
-            Num_Map++;
-            TBMap[Num_Map] = new string[] { "strTapeID","strLogicID","tPlayTime","strDuration",
+            TBMap[1] = new string[] { "strTapeID","strLogicID","tPlayTime","strDuration",
                         "strChnName","tPlayDate","tReserveDate","strClipName","strTapeGuid"};
-            string[][] MapIndex = TBMap; //填写列对应
 
             #region 校验并且保存数据
             string[] mytbrow = new string[14];//必填字段是9个，验证后的错误代号需要有位置存放
             ArrayList myrebackrowindex = new ArrayList();
             DataTable mydt = (DataTable)this.ViewState["tb"];
-            int inserted = 0;//已经插入的行数
+            int updated = 0;//已经更新的行数
             int passed = 0;//通过校验的行数
             int i;
             for (i = 0; i < mydt.Rows.Count; i++)
@@ -323,19 +320,18 @@ namespace TapeManager
                 string errindex = Convert.ToString(i + 1) + "," ;//出错信息
                 string mysql = "";
                 //开始必填项校验
-                bool errored = false; bool rbflag = false;
+                bool errored = false;
                 for (int j = 0; j < 9; j++)
                 {
-                    mytbrow[j] = mydt.Rows[i][MapIndex[0][j]].ToString().Trim();
+                    mytbrow[j] = mydt.Rows[i][TBMap[0][j]].ToString().Trim();
                     if (!string.IsNullOrEmpty(mytbrow[j]))//非必填为空
-                        mysql += j < 7 ? MapIndex[1][j] + " = '" + SqlEscape(mytbrow[j]) + "'," : "";
+                        mysql += j < 7 ? TBMap[1][j] + " = '" + SqlEscape(mytbrow[j]) + "'," : "";
                     else if (j > 3 && !errored)//第一次必填为空
                     {
                         mytbrow[9] += errindex;
                         errored = true;
                     }
                 }
-                errindex = Convert.ToString(i + 1) + "," ;//出错信息
                 try//播出时间校验
                 {
                     DateTime tPlayDate = Convert.ToDateTime(mytbrow[5]);//将播出时间转换成时间类型，判断是否有效
@@ -357,12 +353,12 @@ namespace TapeManager
                     errored = true;
                 }
                 //判断磁带条码或素材名称是否已存在
-                bool cpanm = Check.CheckClip(mytbrow[7], mytbrow[8],"");
-                if (!cpanm)
+                bool clipIsNew = Check.CheckClip(mytbrow[7], mytbrow[8],"");
+                if (!clipIsNew)
                 {
                     mytbrow[12] += errindex;
                 }
-                bool rowfailed = errored || (!cpanm && Rb1.Checked);
+                bool rowfailed = errored || (!clipIsNew && Rb1.Checked);
                 if (!rowfailed) passed++;
                 if (string.IsNullOrEmpty(sendusername) || rowfailed)
                 {
@@ -373,13 +369,13 @@ namespace TapeManager
 
                 Label1.Text = "";
 
-                if (!cpanm)
+                if (!clipIsNew)
                 {
                     DataSet nameDs = CmdExecute.ExecuteDataSet("select * from Tape where strClipName='" + SqlEscape(mytbrow[7]) + "'", "Name");
                     if (nameDs.Tables[0].Rows.Count > 0)//根据素材名称检索有没有
                     {
                         mysql = "update tape set " + mysql.Substring(0, mysql.Length - 1) + " where strClipName='" + SqlEscape(mytbrow[7]) + "'";
-                        inserted += 1;
+                        updated += 1;
                     }
                     else//insert into
                     {
@@ -417,8 +413,8 @@ namespace TapeManager
             else
                 Label2.Text += "全部数据通过校验";
 
-            if (inserted > 0)
-                Label1.Text = "；成功更新了：" + inserted.ToString() + "行";
+            if (updated > 0)
+                Label1.Text = "；成功更新了：" + updated.ToString() + "行";
 
             return myrebackrowindex;
             #endregion
