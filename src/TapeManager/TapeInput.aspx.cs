@@ -424,7 +424,7 @@ namespace TapeManager.admin
             string sendUser = "";
             string recver = "";
             string cliplist = "";
-            string alltapeguids = "";
+            string allchannels = "";
 
             if (dr == null) strState = "送带人员认证失败，请确认用户条码或者用户名密码正确！";
             else { sendUser = dr["username"].ToString(); dr.Close(); }
@@ -434,7 +434,7 @@ namespace TapeManager.admin
             else { recver = dr["username"].ToString(); dr.Close(); }
 
             DataTable dt = (DataTable)ViewState["tb"];
-            ArrayList alt = new ArrayList();
+            ArrayList channels = new ArrayList();
             if (dt == null || dt.Rows.Count == 0) strState = "请先录入磁带信息！";
             if (String.IsNullOrEmpty(strState))
             {
@@ -466,7 +466,7 @@ namespace TapeManager.admin
                                  DateTime.Now.ToString());
                     System.Threading.Thread.Sleep(100);
                     cliplist = cliplist + dt.Rows[i]["节目名称"].ToString() + ",";
-                    if (!alt.Contains(ch)) alt.Add(ch);
+                    if (!channels.Contains(ch)) channels.Add(ch);
                 }
                 strState = "已完成以下" + dt.Rows.Count + "盘磁带的入库操作";
                 Label2.Text = strState;
@@ -482,15 +482,15 @@ namespace TapeManager.admin
                 FirstTapeGuid = ds.Tables[0].Rows[0]["ID"].ToString();
                 LastTapeGuid = Convert.ToString(Convert.ToInt32(FirstTapeGuid) + dt.Rows.Count-1);
                 cliplist = cliplist.Remove(cliplist.Length - 1);
-                foreach (object ob in alt) { alltapeguids = alltapeguids + ob.ToString() + ","; }
-                alltapeguids = alltapeguids.Remove(alltapeguids.Length - 1);
+                foreach (object ob in channels) { allchannels = allchannels + ob.ToString() + ","; }
+                allchannels = allchannels.Remove(allchannels.Length - 1);
                 
                 //录入批量日志数据表
                 ExecuteWithParameters("insert into BatchInfo (FirstIn,LastIn,Clipnames,Channel,OpTime,Sender) values (@p0,@p1,@p2,@p3,@p4,@p5)",
                                 FirstTapeGuid,
                                 LastTapeGuid,
                                 cliplist,
-                                alltapeguids,
+                                allchannels,
                                 DateTime.Now.ToString(),
                                 sendUser);
 

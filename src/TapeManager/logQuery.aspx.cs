@@ -24,9 +24,9 @@ namespace TapeManager
 
                 if (csfiles.CheckUser.CheckUserRole(qx, "日志查询"))
                 {
-                    System.Data.SqlClient.SqlDataReader kk = csfiles.CheckUser.GetUserRoleReader(qx);
-                    string manageChn = kk["ManageChnName"].ToString();
-                    kk.Close(); kk.Dispose();
+                    System.Data.SqlClient.SqlDataReader rolereader = csfiles.CheckUser.GetUserRoleReader(qx);
+                    string manageChn = rolereader["ManageChnName"].ToString();
+                    rolereader.Close(); rolereader.Dispose();
                     if (!IsPostBack)
                     {
                         Regex rgs1 = new Regex(@"\b全部频道\b");
@@ -39,10 +39,10 @@ namespace TapeManager
                         }
                         else
                         {
-                            string[] AA = Regex.Split(manageChn, ",", RegexOptions.IgnoreCase);
-                            for (int i = 0; i < AA.Length; i++)
+                            string[] channels = Regex.Split(manageChn, ",", RegexOptions.IgnoreCase);
+                            for (int i = 0; i < channels.Length; i++)
                             {
-                                DrpChnName.Items.Add(new ListItem(AA[i],AA[i]));
+                                DrpChnName.Items.Add(new ListItem(channels[i],channels[i]));
                             }
                         }
                         Btn_Query.Attributes.Add("OnClick", "checkdate();");

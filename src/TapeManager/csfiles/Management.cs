@@ -101,9 +101,9 @@ namespace TapeManager.csfiles
             SqlDataReader rd = GetUserRoleReader(roleName);
             Regex rgs1 = new Regex(@"\b" + linkName + @"\b");
             if (rd == null) return false;
-            string aa = rd["LinkNames"].ToString();
+            string linkNames = rd["LinkNames"].ToString();
             rd.Dispose();
-            if (rgs1.Match(aa).Success) return true;
+            if (rgs1.Match(linkNames).Success) return true;
             else return false;
         }
 
