@@ -98,7 +98,6 @@ namespace tapemanager
                     {
 
                         string arguments_magick =   "";
-                        int     autolevel       =   0;
                         int     resample        =   0;
 
                         // To make the generated files more uniformic, run the resample script to alter dpi to 300 (y/n, default = 1)
@@ -712,7 +711,7 @@ namespace tapemanager
         // Tape selection box contents
         private void show_tape(object sender, System.Windows.Controls.SelectedCellsChangedEventArgs e)
         {
-            if ((tap_file)tap_grid.SelectedItem != null)
+            if (tap_grid.SelectedItem != null)
             {
                 tap_file selected_tap   =   (tap_file)tap_grid.SelectedItem;
                 int selected_tap_id     =   selected_tap.tap_id;
