@@ -40,6 +40,7 @@ namespace TapeManager
                             DropDownList1.DataTextField = "strChnName";
                             DropDownList1.DataValueField = "strChnName";
                             DropDownList1.DataBind();
+                            DropDownList1.Items.Insert(0, new ListItem(" 全部频道", "全部频道"));
                         }
                         else
                         {
@@ -49,7 +50,6 @@ namespace TapeManager
                                 DropDownList1.Items.Add(new ListItem(channames[i], channames[i]));
                             }
                         }
-                        if (r.Match(str).Success) DropDownList1.Items.Insert(0, new ListItem(" 全部频道", "全部频道"));
 
                         //在删除按钮前添加确认对话框
                         ClearCheck.Attributes.Add("onclick", "return confirm('您确定要完全删除选中记录吗？');");

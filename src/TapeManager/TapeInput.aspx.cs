@@ -495,8 +495,6 @@ namespace TapeManager.admin
                                 sendUser);
 
 
-                dr.Close();
-                dr.Dispose();
                 dt.Dispose();
                 ds.Dispose();
                 Bind();

@@ -476,7 +476,6 @@ namespace TapeManager
                         this.ViewState["tb_old"] = null;
                         Response.Write("<script language='javascript'>alert('已导入" + myrebackrowindex.Count.ToString() + "行数据！');</script>");
                         mydt.Dispose();
-                        dr.Dispose();
                     }
                 }
             }
