@@ -115,10 +115,10 @@ namespace TapeManager
 
             mysql += " order by strTapeGuid Desc,OpTime";
 
-            DataSet Cmy = CmdExecute.ExecuteDataSet(mysql, "Tape_transfer");
-            this.GridView1.DataSource = Cmy;
+            DataSet transfers = CmdExecute.ExecuteDataSet(mysql, "Tape_transfer");
+            this.GridView1.DataSource = transfers;
             this.GridView1.DataBind();
-            Cmy.Dispose();
+            transfers.Dispose();
         }
 
     }
