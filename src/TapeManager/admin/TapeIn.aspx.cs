@@ -238,27 +238,21 @@ namespace TapeManager
             DataTable mydt = (DataTable)this.ViewState["tb"];
             GridViewRow row = this.GridView1.Rows[e.RowIndex];//获取要编辑的记录
 
-            for (int i = 0; i < mydt.Rows.Count; i++)
+            DataRow mydr = mydt.Rows[e.RowIndex];
+            mydr.BeginEdit();
+            mydr["素材名称"] = ((TextBox)row.FindControl("txtStrClipName")).Text;
+            mydr["时长"] = ((TextBox)row.FindControl("txtStrDuration")).Text;
+            mydr["频道名称"] = ((DropDownList)row.FindControl("txtChnName")).Text;
+            mydr["磁带号"] = ((TextBox)row.FindControl("txtTapeID")).Text;
+            mydr["磁带条码"] = ((TextBox)row.FindControl("strTapeGuid")).Text;
+            try
             {
-                DataRow mydr = mydt.Rows[i];
-                if (i == e.RowIndex)
-                {
-                    mydr.BeginEdit();
-                    mydr["素材名称"] = ((TextBox)row.FindControl("txtStrClipName")).Text;
-                    mydr["时长"] = ((TextBox)row.FindControl("txtStrDuration")).Text;
-                    mydr["频道名称"] = ((DropDownList)row.FindControl("txtChnName")).Text;
-                    mydr["磁带号"] = ((TextBox)row.FindControl("txtTapeID")).Text;
-                    mydr["磁带条码"] = ((TextBox)row.FindControl("strTapeGuid")).Text;
-                    try
-                    {
-                        mydr["播出日期"] = Convert.ToDateTime(((TextBox)row.FindControl("txtAirDate")).Text);
-                        mydr["保留日期"] = Convert.ToDateTime(((TextBox)row.FindControl("txtReserveDate")).Text);
-                    }
-                    catch { }
-                    mydr["计划播出时间"] = ((TextBox)row.FindControl("txttPlayTime")).Text;
-                    mydr.EndEdit();
-                }
+                mydr["播出日期"] = Convert.ToDateTime(((TextBox)row.FindControl("txtAirDate")).Text);
+                mydr["保留日期"] = Convert.ToDateTime(((TextBox)row.FindControl("txtReserveDate")).Text);
             }
+            catch { }
+            mydr["计划播出时间"] = ((TextBox)row.FindControl("txttPlayTime")).Text;
+            mydr.EndEdit();
 
             this.GridView1.EditIndex = -1;
             Bind();
