@@ -137,19 +137,21 @@ namespace TapeManager
                     i++;
                 }
             }
-            SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());
-            conn.Open();
-            SqlDataAdapter dadapter = new SqlDataAdapter(strSQL, conn);
-            dadapter.SelectCommand.Parameters.AddRange(sqlParams.ToArray());
             DataSet dset = new DataSet();
-            dadapter.Fill(dset, "Tape");
-            System.Threading.Thread.Sleep(1000);
-            GridView1.DataSource = dset;
-            GridView1.DataBind();
-            dset.Dispose();
-            dadapter.Dispose();
-            conn.Close();
-            conn.Dispose();
+            using (SqlConnection conn = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString()))
+            {
+                conn.Open();
+                SqlDataAdapter dadapter = new SqlDataAdapter(strSQL, conn);
+                dadapter.SelectCommand.Parameters.AddRange(sqlParams.ToArray());
+                dadapter.Fill(dset, "Tape");
+                System.Threading.Thread.Sleep(1000);
+                GridView1.DataSource = dset;
+                GridView1.DataBind();
+                dset.Dispose();
+                dadapter.Dispose();
+                conn.Close();
+                conn.Dispose();
+            }
 
             Label1.Text = "共计：" + dset.Tables[0].Rows.Count.ToString() + "条记录,共：" + GridView1.PageCount.ToString() + "页";
         }

@@ -367,7 +367,8 @@ namespace TapeManager.admin
                     if (txtID.Text.Trim() == Convert.ToString(i + 1 - GridView2.PageIndex * GridView2.PageSize)) m = i;
                     if ((gridtable.Rows[i]["磁带条码"].ToString() == TapeGuid || gridtable.Rows[i]["节目名称"].ToString() == ClipName) && !(alt && m == i)) break;
                 }
-                if (i == gridtable.Rows.Count)
+                if (alt && m < 0 && i == gridtable.Rows.Count) state = "请先在待确认列表中点击要修改的行！";
+                else if (i == gridtable.Rows.Count)
                 {
                     DataRow NewRow = gridtable.NewRow();
                     NewRow[0] = playtime;
@@ -476,11 +477,11 @@ namespace TapeManager.admin
                 DataSet ds = new DataSet();
                 do {
                     System.Threading.Thread.Sleep(1000);
-                    ds = QueryWithParameters("select * from Tape where strTapeGuid =@p0", "tapeid", FirstTapeGuid);
+                    ds = QueryWithParameters("select * from Tape where strTapeGuid =@p0 order by ID desc", "tapeid", FirstTapeGuid);
                 }
                 while(ds.Tables[0].Rows.Count<1);
                 FirstTapeGuid = ds.Tables[0].Rows[0]["ID"].ToString();
-                LastTapeGuid = Convert.ToString(Convert.ToInt32(FirstTapeGuid) + dt.Rows.Count-1);
+                LastTapeGuid = QueryWithParameters("select * from Tape where strTapeGuid =@p0 order by ID desc", "tapeid", dt.Rows[dt.Rows.Count - 1]["磁带条码"].ToString()).Tables[0].Rows[0]["ID"].ToString();
                 cliplist = cliplist.Remove(cliplist.Length - 1);
                 foreach (object ob in channels) { allchannels = allchannels + ob.ToString() + ","; }
                 allchannels = allchannels.Remove(allchannels.Length - 1);

@@ -124,6 +124,8 @@ namespace TapeManager
                 }
                 catch
                 {
+                    ClientScript.RegisterStartupScript(GetType(), "123", "alert('日期格式输入有误，请检查！');", true);
+                    return;
                 }
 
                 if (string.IsNullOrEmpty(sqlstrBatch))

@@ -100,7 +100,11 @@ namespace TapeManager.admin
                     {
                         BT = Convert.ToDateTime(EBDate.Text).AddDays(1);
                     }
-                    catch { }
+                    catch
+                    {
+                        ScriptManager.RegisterClientScriptBlock(UpdatePanel1, typeof(UpdatePanel), "123", "alert('日期格式输入有误，请检查！');", true);
+                        return;
+                    }
                     if (string.IsNullOrEmpty(sSQL)) sSQL = " where tPlayDate <=" + Param(prms, BT);
                     else sSQL = sSQL + " and tPlayDate <= " + Param(prms, BT);
                 }
@@ -392,12 +396,12 @@ namespace TapeManager.admin
             if (Cmd.ExecuteNonQuery() == 1)
             {
                 Bind();
+                Cmd.CommandText = "insert into TapeOpLog(TapeGuid,Opuser,OpTime,OpName) values ('" + SqlText(TapeGuid)
+                    + "','" + SqlText(Session["username"].ToString()) + "','" + System.DateTime.Now + "','删除')";
+                Cmd.ExecuteNonQuery();
             }
             else
                 Response.Write("系统操作数据库出错！！");
-            Cmd.CommandText = "insert into TapeOpLog(TapeGuid,Opuser,OpTime,OpName) values ('" + SqlText(TapeGuid)
-                + "','" + SqlText(Session["username"].ToString()) + "','" + System.DateTime.Now + "','删除')";
-            Cmd.ExecuteNonQuery();
             Cmd.Dispose();
             SqlConn.Close();
             SqlConn.Dispose();

@@ -72,6 +72,7 @@ namespace TapeManager
                     catch (Exception ex)
                     {
                         Response.Write("<script language='javascript'>alert('打开文件出错！内部错误信息：" + ex.ToString() + "');</script>");
+                        return false;
                     }
                     return true;
                 }
@@ -442,9 +443,9 @@ namespace TapeManager
                         if (myrebackrowindex.Count > 0)
                         {
                             System.Threading.Thread.Sleep(1000);
-                            DataSet thisDs = CmdExecute.ExecuteDataSet("select max(ID) from Tape", "last");
+                            DataSet thisDs = CmdExecute.ExecuteDataSet("select max(ID) from Tape where strClipName='" + SqlEscape(mydt.Rows[(int)myrebackrowindex[myrebackrowindex.Count - 1]]["素材名称"].ToString().Trim()) + "'", "last");
                             string LastTapeLp = thisDs.Tables[0].Rows[0][0].ToString();
-                            string FirstTapeLp = (Convert.ToInt32(LastTapeLp) - myrebackrowindex.Count + 1).ToString();
+                            string FirstTapeLp = CmdExecute.ExecuteDataSet("select max(ID) from Tape where strClipName='" + SqlEscape(mydt.Rows[(int)myrebackrowindex[0]]["素材名称"].ToString().Trim()) + "'", "first").Tables[0].Rows[0][0].ToString();
 
                             ArrayList ChannelAl = new ArrayList();
                             string ClipNames = "";

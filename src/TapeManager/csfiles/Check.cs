@@ -14,98 +14,104 @@ namespace TapeManager.csfiles
         //检查重名
         public static bool CheckClip(string strClipName, string strTapeGuid, string strId)
         {
-            SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());
-            myConnection.Open();
-
-            string _cmdText;
-            SqlCommand myCommand;
-            SqlDataReader dr;
-
-            _cmdText = "select * from Tape where (strClipName=@ClipName and strClipName<>'') or (strTapeGuid=@TapeGuid and strTapeGuid<>'')";
-            myCommand = myConnection.CreateCommand();
-            myCommand.CommandText = _cmdText;
-            myCommand.Parameters.AddWithValue("@ClipName", (object)strClipName ?? DBNull.Value);
-            myCommand.Parameters.AddWithValue("@TapeGuid", (object)strTapeGuid ?? DBNull.Value);
-            dr = myCommand.ExecuteReader();
-            bool rst = true;
-
-            while (dr.Read())
+            using (SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString()))
             {
-                string Id = dr["ID"].ToString();
-                if (strId != Id) rst = false;
+                myConnection.Open();
+
+                string _cmdText;
+                SqlCommand myCommand;
+                SqlDataReader dr;
+
+                _cmdText = "select * from Tape where (strClipName=@ClipName and strClipName<>'') or (strTapeGuid=@TapeGuid and strTapeGuid<>'')";
+                myCommand = myConnection.CreateCommand();
+                myCommand.CommandText = _cmdText;
+                myCommand.Parameters.AddWithValue("@ClipName", (object)strClipName ?? DBNull.Value);
+                myCommand.Parameters.AddWithValue("@TapeGuid", (object)strTapeGuid ?? DBNull.Value);
+                dr = myCommand.ExecuteReader();
+                bool rst = true;
+
+                while (dr.Read())
+                {
+                    string Id = dr["ID"].ToString();
+                    if (strId != Id) rst = false;
+                }
+
+                dr.Close();  //关闭 SqlDataReader 也可以用dr.Dispose()
+                dr.Dispose(); //释放 SqlDataReader
+                myConnection.Close();  //关闭 SqlConnection
+                myConnection.Dispose(); //释放 SqlConnection
+                myCommand.Dispose(); //释放 SqlCommand
+
+                return rst;
             }
-
-            dr.Close();  //关闭 SqlDataReader 也可以用dr.Dispose()
-            dr.Dispose(); //释放 SqlDataReader
-            myConnection.Close();  //关闭 SqlConnection
-            myConnection.Dispose(); //释放 SqlConnection
-            myCommand.Dispose(); //释放 SqlCommand
-
-            return rst;
         }
 
         public static bool CheckClipRepeatByTapeGuid(string strTapeGuid)
         {
-            SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());
-            myConnection.Open();
-
-            string _cmdText;
-            SqlCommand myCommand;
-            SqlDataReader dr;
-
-            _cmdText = "select * from Tape where strTapeGuid=@TapeGuid and strTapeGuid<>''";
-            myCommand = myConnection.CreateCommand();
-            myCommand.CommandText = _cmdText;
-            myCommand.Parameters.AddWithValue("@TapeGuid", (object)strTapeGuid ?? DBNull.Value);
-            dr = myCommand.ExecuteReader();
-            if (dr.Read())
+            using (SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString()))
             {
-                dr.Dispose(); //释放 SqlDataReader
-                myCommand.Dispose(); //释放 SqlCommand
-                myConnection.Close();  //关闭 SqlConnection
-                myConnection.Dispose(); //释放 SqlConnection
-                return true;
-            }
-            else
-            {
-                dr.Dispose(); //释放 SqlDataReader
-                myCommand.Dispose(); //释放 SqlCommand
-                myConnection.Close();  //关闭 SqlConnection
-                myConnection.Dispose(); //释放 SqlConnection
-                return false;
+                myConnection.Open();
+
+                string _cmdText;
+                SqlCommand myCommand;
+                SqlDataReader dr;
+
+                _cmdText = "select * from Tape where strTapeGuid=@TapeGuid and strTapeGuid<>''";
+                myCommand = myConnection.CreateCommand();
+                myCommand.CommandText = _cmdText;
+                myCommand.Parameters.AddWithValue("@TapeGuid", (object)strTapeGuid ?? DBNull.Value);
+                dr = myCommand.ExecuteReader();
+                if (dr.Read())
+                {
+                    dr.Dispose(); //释放 SqlDataReader
+                    myCommand.Dispose(); //释放 SqlCommand
+                    myConnection.Close();  //关闭 SqlConnection
+                    myConnection.Dispose(); //释放 SqlConnection
+                    return true;
+                }
+                else
+                {
+                    dr.Dispose(); //释放 SqlDataReader
+                    myCommand.Dispose(); //释放 SqlCommand
+                    myConnection.Close();  //关闭 SqlConnection
+                    myConnection.Dispose(); //释放 SqlConnection
+                    return false;
+                }
             }
         }
         
         //检查权限组重名
         public static bool CheckUserRoleRepeat(string userRole)
         {
-            SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());
-            myConnection.Open();
-
-            string _cmdText;
-            SqlCommand myCommand;
-            SqlDataReader dr;
-
-            _cmdText = "select * from UserRole where RoleName=@RoleName";
-            myCommand = myConnection.CreateCommand();
-            myCommand.CommandText = _cmdText;
-            myCommand.Parameters.AddWithValue("@RoleName", (object)userRole ?? DBNull.Value);
-            dr = myCommand.ExecuteReader();
-            if (dr.Read())
+            using (SqlConnection myConnection = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString()))
             {
-                dr.Dispose(); //释放 SqlDataReader
-                myCommand.Dispose(); //释放 SqlCommand
-                myConnection.Close();  //关闭 SqlConnection
-                myConnection.Dispose(); //释放 SqlConnection
-                return true;
-            }
-            else
-            {
-                dr.Dispose(); //释放 SqlDataReader
-                myCommand.Dispose(); //释放 SqlCommand
-                myConnection.Close();  //关闭 SqlConnection
-                myConnection.Dispose(); //释放 SqlConnection
-                return false;
+                myConnection.Open();
+
+                string _cmdText;
+                SqlCommand myCommand;
+                SqlDataReader dr;
+
+                _cmdText = "select * from UserRole where RoleName=@RoleName";
+                myCommand = myConnection.CreateCommand();
+                myCommand.CommandText = _cmdText;
+                myCommand.Parameters.AddWithValue("@RoleName", (object)userRole ?? DBNull.Value);
+                dr = myCommand.ExecuteReader();
+                if (dr.Read())
+                {
+                    dr.Dispose(); //释放 SqlDataReader
+                    myCommand.Dispose(); //释放 SqlCommand
+                    myConnection.Close();  //关闭 SqlConnection
+                    myConnection.Dispose(); //释放 SqlConnection
+                    return true;
+                }
+                else
+                {
+                    dr.Dispose(); //释放 SqlDataReader
+                    myCommand.Dispose(); //释放 SqlCommand
+                    myConnection.Close();  //关闭 SqlConnection
+                    myConnection.Dispose(); //释放 SqlConnection
+                    return false;
+                }
             }
         }
 

@@ -11,47 +11,55 @@ namespace TapeManager.csfiles
         //执行SQL语句
         public static void Execute(string sqlstr)
         {
-            SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());//固定连接数据库
-            con.Open();
-            SqlCommand scmd = con.CreateCommand();
-            scmd.CommandText = sqlstr;
-            scmd.ExecuteNonQuery();
-            scmd.Dispose(); con.Close();con.Dispose();
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString()))//固定连接数据库
+            {
+                con.Open();
+                SqlCommand scmd = con.CreateCommand();
+                scmd.CommandText = sqlstr;
+                scmd.ExecuteNonQuery();
+                scmd.Dispose(); con.Close();con.Dispose();
+            }
         }
 
         //执行带参数的SQL语句
         public static void Execute(string sqlstr, params SqlParameter[] parameters)
         {
-            SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());//固定连接数据库
-            con.Open();
-            SqlCommand scmd = con.CreateCommand();
-            scmd.CommandText = sqlstr;
-            if (parameters != null) scmd.Parameters.AddRange(parameters);
-            scmd.ExecuteNonQuery();
-            scmd.Dispose(); con.Close(); con.Dispose();
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString()))//固定连接数据库
+            {
+                con.Open();
+                SqlCommand scmd = con.CreateCommand();
+                scmd.CommandText = sqlstr;
+                if (parameters != null) scmd.Parameters.AddRange(parameters);
+                scmd.ExecuteNonQuery();
+                scmd.Dispose(); con.Close(); con.Dispose();
+            }
         }
 
         public static DataSet ExecuteDataSet(string sqlstr, string tableName)
         {
-            SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());//固定连接数据库
-            con.Open();
-            SqlDataAdapter da = new SqlDataAdapter(sqlstr, con);
-            DataSet dataset = new DataSet();
-            da.Fill(dataset, tableName);
-            da.Dispose(); con.Close(); con.Dispose();
-            return dataset;
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString()))//固定连接数据库
+            {
+                con.Open();
+                SqlDataAdapter da = new SqlDataAdapter(sqlstr, con);
+                DataSet dataset = new DataSet();
+                da.Fill(dataset, tableName);
+                da.Dispose(); con.Close(); con.Dispose();
+                return dataset;
+            }
         }
 
         public static DataSet ExecuteDataSet(string sqlstr, string tableName, params SqlParameter[] parameters)
         {
-            SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString());//固定连接数据库
-            con.Open();
-            SqlDataAdapter da = new SqlDataAdapter(sqlstr, con);
-            if (parameters != null) da.SelectCommand.Parameters.AddRange(parameters);
-            DataSet dataset = new DataSet();
-            da.Fill(dataset, tableName);
-            da.Dispose(); con.Close(); con.Dispose();
-            return dataset;
+            using (SqlConnection con = new SqlConnection(ConfigurationManager.ConnectionStrings["TapeManageConnectionString"].ToString()))//固定连接数据库
+            {
+                con.Open();
+                SqlDataAdapter da = new SqlDataAdapter(sqlstr, con);
+                if (parameters != null) da.SelectCommand.Parameters.AddRange(parameters);
+                DataSet dataset = new DataSet();
+                da.Fill(dataset, tableName);
+                da.Dispose(); con.Close(); con.Dispose();
+                return dataset;
+            }
         }
     }
 }
