@@ -117,6 +117,7 @@ public class tap_file {
 		tape_side = in_tape_side;
 		crc32_tapex = in_crc32_tapex;
 		crc32_tapclean = in_crc32_tapclean;
+		always_include = in_alwaysinclude;
 		cassette_scan = in_cassette_scan;
 		
 	}
@@ -219,9 +220,11 @@ public class tap_file {
 			mysql.sql_command.Parameters.AddWithValue("@crc32_tapex", crc32_tapex ?? "");
 			mysql.sql_command.Parameters.AddWithValue("@crc32_tapclean", crc32_tapclean ?? "");
 			mysql.sql_command.Parameters.AddWithValue("@cassette_scan", cassette_scan ?? "");
-			mysql.sql_command.ExecuteNonQuery();
-			
-			mysql.disconnect();
+			try {
+				mysql.sql_command.ExecuteNonQuery();
+			} finally {
+				mysql.disconnect();
+			}
 			
 		}
 		
@@ -340,6 +343,7 @@ public class mysql_object {
 			sql_conn.Open();
 		} catch {
 			MessageBox.Show("Failed to connect to MySQL-server.\r\nProgram exiting.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+			Environment.Exit(-1);
 		}
 		
 	}
